@@ -126,7 +126,9 @@ public static class LicenseService
     /// <summary>Returns a signed token for a valid key; throws on network failure; null means invalid key.</summary>
     private static string? CallApi(string key)
     {
-        using var response = Http.PostAsJsonAsync(ApiUrl, new { key, product = Product }).GetAwaiter().GetResult();
+        // PROPER_LICENSE_URL, when set, points the call at another server.
+        var url = Environment.GetEnvironmentVariable("PROPER_LICENSE_URL") ?? ApiUrl;
+        using var response = Http.PostAsJsonAsync(url, new { key, product = Product }).GetAwaiter().GetResult();
         // A non-2xx status throws, so it counts as a network failure rather than an invalid key.
         response.EnsureSuccessStatusCode();
 
