@@ -28,7 +28,7 @@ public class BulkBindCommand : IExternalCommand
         while (true)
         {
             new BulkBindStep1Window(step1).ShowDialog();
-            if (!step1.Confirmed) return Result.Cancelled;
+            if (!step1.Confirmed || step1.Cancelled) return Result.Cancelled;
 
             var defs = step1.GetSelectedDefs();
             var categories = step1.GetSelectedCategories();

@@ -49,8 +49,9 @@ public static class BindingEngine
 
     /// <summary>
     /// Binds each definition in <paramref name="defs"/> to every category in
-    /// <paramref name="categories"/>. Already-existing bindings are reported as
-    /// "already exists" rather than errors.
+    /// <paramref name="categories"/>. A pair already bound with the kind asked for (instance or
+    /// type) is reported as "already exists" rather than an error; one bound with the other kind is
+    /// rebound with the kind asked for.
     /// </summary>
     /// <param name="doc">The document to modify.</param>
     /// <param name="app">The Revit application instance.</param>
@@ -90,8 +91,8 @@ public static class BindingEngine
             t.Start();
             try
             {
-                // If the category is already bound, BindSingle changes nothing and the pair is
-                // reported as a success with AlreadyExisted set.
+                // If the category is already bound with the kind asked for, BindSingle changes
+                // nothing and the pair is reported as a success with AlreadyExisted set.
                 BindSingle(doc, app, def, category, isInstance, revitGroup, out bool already);
                 t.Commit();
                 results.Add(new BindingOperationResult(def.Name, category.Name, already, true, null));
@@ -136,17 +137,17 @@ public static class BindingEngine
 
         if (existingBinding != null)
         {
-            // Check if category is already bound
+            // Check if category is already bound with the kind asked for
             foreach (Category c in existingBinding.Categories)
             {
                 // Categories are compared by ElementId, not by name.
-                if (c.Id == category.Id)
+                if (c.Id == category.Id && (existingBinding is InstanceBinding) == isInstance)
                 {
                     alreadyExisted = true;
                     return;
                 }
             }
-            // Add new category and re-insert
+            // Add the category (a set keeps it once) and re-insert with the kind asked for
             catSet = existingBinding.Categories;
             catSet.Insert(category);
         }

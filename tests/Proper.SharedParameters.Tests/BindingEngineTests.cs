@@ -115,8 +115,11 @@ public class BindingEngineTests
     public void ApplyIso19650Missing_CreatesInTheIsoGroupAndBindsToSheetsAsInstance()
     {
         var app = Spf.Linked(Spf.Sample + "GROUP\t3\tISO 19650 - UK\n" +
-                             "PARAM\t0b6f2d4e-1a3c-4e5f-8a7b-9c0d1e2f3a4b\tOriginator\tTEXT\t\t3\t1\t\t1\t0\n");
+                             "PARAM\t0b6f2d4e-1a3c-4e5f-8a7b-9c0d1e2f3a4b\tOriginator\tTEXT\t\t3\t1\t\t1\t0\n" +
+                             "PARAM\t3e9c5a7b-4d6f-4b8c-9d0e-2f3a4b5c6d7e\tType\tTEXT\t\t3\t1\t\t1\t0\n");
         var doc = new Document();
+        // A parameter bound with the wrong kind is rebound as Instance.
+        Bind(app, doc, Def(app, "Type"), false, BuiltInCategory.OST_Sheets);
         var records = BindingEngine.CheckIso19650Compliance(doc);
         var check = new Iso19650ViewModel(records);
         Assert.True(check.ApplyCommand.CanExecute(null));
@@ -128,7 +131,7 @@ public class BindingEngineTests
         Assert.Equal("12 applied · 0 already existed · 0 failed", new Iso19650ResultViewModel(results).Summary);
         // The definition already in the group is used, not written a second time.
         var iso = SpfEngine.ReadSpf(app).Single(g => g.Name == Iso19650Standard.SpfGroupName);
-        Assert.Equal(Iso19650Standard.UkRequirements.Select(r => r.ParameterName), iso.Parameters.Select(p => p.Name));
+        Assert.Equal(Iso19650Standard.UkRequirements.Select(r => r.ParameterName).Order(), iso.Parameters.Select(p => p.Name).Order());
         Assert.All(iso.Parameters, p => Assert.Equal("Text", p.DataTypeName));
         Assert.Equal(Guid.Parse("0b6f2d4e-1a3c-4e5f-8a7b-9c0d1e2f3a4b"), iso.Parameters[0].Guid);
         Assert.All(BindingEngine.ReadAllBindings(doc), b =>
