@@ -162,15 +162,18 @@ public static class BindingEngine
             : app.Create.NewTypeBinding(catSet);
 
         // ReInsert replaces the binding that the name lookup found. Insert is used only when that
-        // lookup found nothing.
+        // lookup found nothing. Either one returning false means the pair was not bound.
+        bool bound;
         if (existingBinding != null)
         {
-            doc.ParameterBindings.ReInsert(def, newBinding, revitGroup);
+            bound = doc.ParameterBindings.ReInsert(def, newBinding, revitGroup);
         }
         else
         {
-            doc.ParameterBindings.Insert(def, newBinding, revitGroup);
+            bound = doc.ParameterBindings.Insert(def, newBinding, revitGroup);
         }
+        if (!bound)
+            throw new InvalidOperationException($"Revit did not bind '{def.Name}' to {category.Name}.");
     }
 
     // ── ISO 19650 compliance ──────────────────────────────────────────────────
@@ -260,7 +263,8 @@ public static class BindingEngine
         using var tg = new TransactionGroup(doc, "Proper: Apply ISO 19650 Parameters");
         tg.Start();
 
-        var sharedFile = app.OpenSharedParameterFile();
+        var sharedFile = app.OpenSharedParameterFile()
+                         ?? throw new InvalidOperationException("No Shared Parameter File linked.");
         const string groupName = "ISO 19650 - UK";
         // The group and the definitions are written to the shared parameter file. That file is not
         // covered by the document's transactions, so a rollback does not remove them.

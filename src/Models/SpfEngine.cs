@@ -40,7 +40,8 @@ public static class SpfEngine
     /// </summary>
     public static SpfGroupRecord AddGroup(Autodesk.Revit.ApplicationServices.Application app, string name)
     {
-        var spf = app.OpenSharedParameterFile();
+        var spf = app.OpenSharedParameterFile()
+                  ?? throw new InvalidOperationException("No Shared Parameter File linked.");
         var g = spf.Groups.Create(name);
         return new SpfGroupRecord(g.Name, Array.Empty<SpfParamRecord>());
     }
@@ -54,7 +55,8 @@ public static class SpfEngine
         string paramName,
         ForgeTypeId specTypeId)
     {
-        var spf = app.OpenSharedParameterFile();
+        var spf = app.OpenSharedParameterFile()
+                  ?? throw new InvalidOperationException("No Shared Parameter File linked.");
         var g = FindGroup(spf, groupName)
                ?? throw new ArgumentException($"Group '{groupName}' not found in SPF.");
 
