@@ -18,7 +18,7 @@ public static class BindingEngine
         var bindings = new List<(Definition Def, ElementBinding Bnd)>();
         var iter = doc.ParameterBindings.ForwardIterator();
         while (iter.MoveNext())
-            bindings.Add(((Definition)iter.Key, (ElementBinding)iter.Current));
+            bindings.Add((iter.Key, (ElementBinding)iter.Current));
 
         var records = new List<BindingRecord>();
         foreach (var (def, bnd) in bindings)
@@ -65,7 +65,7 @@ public static class BindingEngine
         IReadOnlyList<ExternalDefinition> defs,
         IReadOnlyList<BuiltInCategory> categories,
         bool isInstance,
-        Autodesk.Revit.DB.ForgeTypeId revitGroup)
+        ForgeTypeId revitGroup)
     {
         var results = new List<BindingOperationResult>();
 
@@ -115,7 +115,7 @@ public static class BindingEngine
         ExternalDefinition def,
         Category category,
         bool isInstance,
-        Autodesk.Revit.DB.ForgeTypeId revitGroup,
+        ForgeTypeId revitGroup,
         out bool alreadyExisted)
     {
         alreadyExisted = false;
@@ -126,7 +126,7 @@ public static class BindingEngine
         var iter = doc.ParameterBindings.ForwardIterator();
         while (iter.MoveNext())
         {
-            if (((Definition)iter.Key).Name == def.Name)
+            if (iter.Key.Name == def.Name)
             {
                 existingBinding = (ElementBinding)iter.Current;
                 break;
@@ -158,7 +158,7 @@ public static class BindingEngine
         }
 
         ElementBinding newBinding = isInstance
-            ? (ElementBinding)app.Create.NewInstanceBinding(catSet)
+            ? app.Create.NewInstanceBinding(catSet)
             : app.Create.NewTypeBinding(catSet);
 
         // ReInsert replaces the binding that the name lookup found. Insert is used only when that
@@ -191,7 +191,7 @@ public static class BindingEngine
         var iter = doc.ParameterBindings.ForwardIterator();
         while (iter.MoveNext())
         {
-            var def = (Definition)iter.Key;
+            var def = iter.Key;
             // Only shared (external) definitions can satisfy a requirement.
             if (def is ExternalDefinition ext)
                 allBindings.Add((def.Name, ext.GUID, (ElementBinding)iter.Current));
