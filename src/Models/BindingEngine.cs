@@ -183,7 +183,6 @@ public static class BindingEngine
     /// </summary>
     public static IReadOnlyList<ComplianceRecord> CheckIso19650Compliance(Document doc)
     {
-        var requirements = Iso19650Standard.UkRequirements;
         var records = new List<ComplianceRecord>();
 
         // Build a lookup from parameter name → (guid, binding)
@@ -197,7 +196,7 @@ public static class BindingEngine
                 allBindings.Add((def.Name, ext.GUID, (ElementBinding)iter.Current));
         }
 
-        foreach (var req in requirements)
+        foreach (var req in Iso19650Standard.UkRequirements)
         {
             // Find by name (case-insensitive match)
             var match = allBindings.FirstOrDefault(p =>
@@ -265,11 +264,10 @@ public static class BindingEngine
 
         var sharedFile = app.OpenSharedParameterFile()
                          ?? throw new InvalidOperationException("No Shared Parameter File linked.");
-        const string groupName = "ISO 19650 - UK";
         // The group and the definitions are written to the shared parameter file. That file is not
         // covered by the document's transactions, so a rollback does not remove them.
-        var group = SpfEngine.FindGroup(sharedFile, groupName)
-                    ?? sharedFile.Groups.Create(groupName);
+        var group = SpfEngine.FindGroup(sharedFile, Iso19650Standard.SpfGroupName)
+                    ?? sharedFile.Groups.Create(Iso19650Standard.SpfGroupName);
 
         var sheetsCat = Category.GetCategory(doc, BuiltInCategory.OST_Sheets);
 
